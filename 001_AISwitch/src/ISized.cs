@@ -1,0 +1,5 @@
+using System; using System.Collections.Generic; using System.Diagnostics; using System.Drawing; using System.Drawing.Drawing2D; using System.IO; using System.Linq; using System.Reflection; using System.Runtime.InteropServices; using System.Security.Cryptography; using System.Text; using System.Threading; using System.Threading.Tasks; using System.Windows.Forms; using System.Xml; using System.Xml.Serialization; using System.IO.Compression; using Win = System.Windows; using WF = System.Windows.Forms; using MarkdownViewer;
+namespace AISwitch {
+	// MARK: - ISized: a panel reports its preferred height AT a given width (word-wrap makes height depend on width).
+	internal interface ISized { int HeightFor(int width); }
+}
