@@ -420,7 +420,7 @@ namespace AISwitch {
 			unsavedPid = unsaved == null ? null : unsaved.Id;
 			pv.Want(ibUnsaved, unsaved != null);
 			if (unsaved != null)
-				ibUnsaved.Set(unsaved.Accounts.Count > 0 ? Sev.Warn : Sev.Info,
+				ibUnsaved.Set(unsaved.Accounts.Count > 0 ? Sev.Warning : Sev.Info,
 					L.F("{0}: joriy login saqlanmagan", unsaved.Title),
 					unsaved.Accounts.Count > 0
 						? L.F("{0} ro'yxatda yo'q akkauntda ({1}). Uni saqlang yoki quyidagi akkauntlardan biriga o'ting.", unsaved.Subtitle, unsaved.LiveEmail)
@@ -456,7 +456,7 @@ namespace AISwitch {
 					rec += "\n" + last.AutoNote;
 				// The action button appears only when a session id exists; clicking it calls
 				// ResumeLast.
-				ibLimit.Set(Sev.Warn, L.F("Limit tugadi: {0}, {1}", hit, Fmt.Time(last.Time)), rec,
+				ibLimit.Set(Sev.Warning, L.F("Limit tugadi: {0}, {1}", hit, Fmt.Time(last.Time)), rec,
 					string.IsNullOrEmpty(last.SessionId) ? null : L.T("Ochish"), true);
 			}
 

@@ -57,7 +57,7 @@ namespace AISwitch {
         /// field defaults (null strings, false, the default Sev).
         /// </summary>
         bool set;
-        public void Set(Sev sev, string title, string message, string action, bool closable) {
+        public void Set(Sev sev, string title, string message, string action, bool closable = false) {
             // Pushing identical content again skips the relayout and the Invalidate.
             if (set && sev == Severity && title == Title && message == Message
                 && action == ActionText && closable == Closable) return;
@@ -554,7 +554,7 @@ namespace AISwitch {
         string sub;                  // an optional second line - the value of a label/value row
         public Color GlyphColor = Color.Empty;   // tints an inline status glyph; empty = body text colour
 
-        public TextBlock(Theme t, string text, Font f, bool muted) : base(t) {
+        public TextBlock(Theme t, string text, Font f, bool muted = false) : base(t) {
             Text = text;
             TextFont = f;
             MutedText = muted;
