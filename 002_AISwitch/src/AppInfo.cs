@@ -12,6 +12,8 @@ namespace AISwitch {
         /// </summary>
         public const string Number = "1.1.1";
         public const string Date = "2026-12-09";
+        /// <summary>The four-part version stamped on this build, e.g. 1.1.1.0.</summary>
+        public static readonly string Current = typeof(AppVersion).Assembly.GetName().Version.ToString();
     }
 
     // Outcome of the forecast check.

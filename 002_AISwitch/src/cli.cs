@@ -1466,7 +1466,7 @@ Birinchi sozlash:
             }
         }
 
-        static JObj StatusJson(AppStatus st)
+        internal static JObj StatusJson(AppStatus st)
         {
             // The JSON mirrors ShowStatus. Fields whose value is null are still set, and
             // Json.Write decides how they appear.

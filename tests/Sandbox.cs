@@ -1,0 +1,69 @@
+// Test helper: a throwaway data home and tool folders, and a run of aiswitch's own entry point
+// with captured output. Tests that use it share the "Sandbox" collection, so they never run at
+// the same time as each other.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+namespace AISwitch.Tests
+{
+    [CollectionDefinition("Sandbox", DisableParallelization = true)]
+    public class SandboxCollection { }
+
+    public sealed class Sandbox : IDisposable
+    {
+        public static readonly string Repo = FindRepo();
+        public readonly string Root = Path.Combine(Path.GetTempPath(), "ais-test-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+        readonly Dictionary<string, string> saved = new Dictionary<string, string>();
+
+        public string Home { get { return Path.Combine(Root, "home"); } }
+
+        public Sandbox()
+        {
+            Directory.CreateDirectory(Root);
+            Env("AI_SWITCH_HOME", Home);
+            Env("CODEX_HOME", Path.Combine(Root, "codex"));
+            Env("CLAUDE_CONFIG_DIR", Path.Combine(Root, "claude"));
+            Env("GH_CONFIG_DIR", Path.Combine(Root, "gh"));
+            Env("AI_SWITCH_LANG", "en");
+            Env("AI_SWITCH_OFFLINE", null);
+            L.Set("en");
+        }
+
+        /// <summary>Sets a variable for this test; Dispose puts the old value back.</summary>
+        public void Env(string name, string value)
+        {
+            if (!saved.ContainsKey(name)) saved[name] = Environment.GetEnvironmentVariable(name);
+            Environment.SetEnvironmentVariable(name, value);
+        }
+
+        public static string Stub(string name) { return Path.Combine(Repo, "stubs", name); }
+
+        /// <summary>Runs aiswitch as the exe does; returns the exit code and what it printed.</summary>
+        public int Run(out string output, string stdin, params string[] args)
+        {
+            var o = Console.Out; var e = Console.Error; var i = Console.In;
+            var w = new StringWriter();
+            Console.SetOut(w); Console.SetError(w); Console.SetIn(new StringReader(stdin ?? ""));
+            try { return (int)typeof(Cli).Assembly.EntryPoint.Invoke(null, new object[] { args }); }
+            finally { Console.SetOut(o); Console.SetError(e); Console.SetIn(i); output = w.ToString(); }
+        }
+
+        public string Run(params string[] args) { string s; Run(out s, null, args); return s; }
+
+        public void Dispose()
+        {
+            License.KeysOverride = null;
+            foreach (var kv in saved) Environment.SetEnvironmentVariable(kv.Key, kv.Value);
+            try { Directory.Delete(Root, true); } catch { }
+        }
+
+        static string FindRepo()
+        {
+            var d = AppDomain.CurrentDomain.BaseDirectory;
+            while (d != null && !Directory.Exists(Path.Combine(d, "002_AISwitch"))) d = Path.GetDirectoryName(d);
+            return d;
+        }
+    }
+}
