@@ -14,10 +14,9 @@ using System.Windows.Forms;
 namespace AISwitch {
 internal class Owned : Control {
     protected Theme th;
-    /// <summary>
-    /// 0..1, easing toward HoverTarget; pressed state of a clickable control.
-    /// </summary>
+    // Hover amount, 0..1, easing toward HoverTarget.
     protected float hoverT;
+    // A clickable control is held down by the left button or Space.
     protected bool down;
     // The pointer is over the control; subclasses may set it and call KickHover.
     protected bool hover;
