@@ -86,7 +86,7 @@ namespace AISwitch
         }
 
         // JWT payload = ikkinchi bo'lak, base64url. Imzo tekshirilmaydi.
-        private static JObj JwtPayload(string jwt)
+        internal static JObj JwtPayload(string jwt)
         {
             // Returns null for empty input, fewer than two dot-separated parts, bad base64 or
             // non-JSON content, so callers only test for null.
@@ -715,7 +715,7 @@ namespace AISwitch
             return null;
         }
 
-        private static Usage ToUsage(JObj u)
+        internal static Usage ToUsage(JObj u)
         {
             if (u == null) return null;
             // T and ResetsAt go through Ts.From, so missing values become null rather than
