@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
 using Xunit;
 
 namespace AISwitch.Tests
@@ -40,15 +41,29 @@ namespace AISwitch.Tests
 
         public static string Stub(string name) { return Path.Combine(Repo, "stubs", name); }
 
-        /// <summary>Runs aiswitch as the exe does; returns the exit code and what it printed.</summary>
+        /// <summary>Runs aiswitch as the exe does; returns the exit code and what it printed.
+        /// Main sets Console.OutputEncoding, which under mono opens a new writer on file
+        /// descriptor 1, so for the run fd 1 also points at a file, read after it.</summary>
         public int Run(out string output, string stdin, params string[] args)
         {
             var o = Console.Out; var e = Console.Error; var i = Console.In;
             var w = new StringWriter();
+            var file = Path.Combine(Root, "stdout.txt");
+            o.Flush();
+            int keep = dup(1);
+            using (var fs = File.Create(file)) dup2(fs.SafeFileHandle.DangerousGetHandle().ToInt32(), 1);
             Console.SetOut(w); Console.SetError(w); Console.SetIn(new StringReader(stdin ?? ""));
             try { return (int)typeof(Cli).Assembly.EntryPoint.Invoke(null, new object[] { args }); }
-            finally { Console.SetOut(o); Console.SetError(e); Console.SetIn(i); output = w.ToString(); }
+            finally
+            {
+                Console.Out.Flush(); dup2(keep, 1); close(keep);
+                Console.SetOut(o); Console.SetError(e); Console.SetIn(i); output = w.ToString() + File.ReadAllText(file);
+            }
         }
+
+        [DllImport("libc")] static extern int dup(int fd);
+        [DllImport("libc")] static extern int dup2(int fd, int to);
+        [DllImport("libc")] static extern int close(int fd);
 
         public string Run(params string[] args) { string s; Run(out s, null, args); return s; }
 

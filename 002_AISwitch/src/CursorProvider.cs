@@ -53,8 +53,9 @@ namespace AISwitch
         private static Login ReadLogin()
         {
             var v = new Dictionary<string, string>();
-            // Read-only: Cursor keeps writing the file (and its -wal) while it runs.
-            using (var c = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = DbPath, Mode = SqliteOpenMode.ReadOnly }.ToString()))
+            // Read-only and not pooled: the file (and its -wal) is Cursor's, which keeps writing it
+            // while it runs, so no handle is held between reads.
+            using (var c = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = DbPath, Mode = SqliteOpenMode.ReadOnly, Pooling = false }.ToString()))
             {
                 c.Open();
                 var cmd = c.CreateCommand();
