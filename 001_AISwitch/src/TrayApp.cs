@@ -96,15 +96,14 @@ namespace AISwitch
         /// </summary>
         internal static bool FirstInstance(bool quiet)
         {
-            try
-            {
-                bool created;
-                single = new Mutex(true, Sys.InstanceName("Mutex"), out created);
-                if (created) return true;
-                if (!quiet) using (EventWaitHandle show = EventWaitHandle.OpenExisting(Sys.InstanceName("Show"))) show.Set();
-                return false;
-            }
-            catch (Exception ex) { LogError(ex); return true; }
+            bool created = true;
+            try { single = new Mutex(true, Sys.InstanceName("Mutex"), out created); }
+            catch (Exception ex) { LogError(ex); }
+            if (created) return true;
+            if (!quiet)
+                try { using (EventWaitHandle show = EventWaitHandle.OpenExisting(Sys.InstanceName("Show"))) show.Set(); }
+                catch (Exception ex) { LogError(ex); }
+            return false;
         }
 
         internal static void LogError(Exception ex) { Store.Log("gui-error.log", ex == null ? "?" : ex.ToString()); }
@@ -192,7 +191,7 @@ namespace AISwitch
 
         internal void ToggleWindow()
         {
-            if (win != null && win.Visible && win.ContainsFocus) HideWindow(false);
+            if (win != null && win.Visible) HideWindow(false);
             else ShowWindow(null);
         }
 
@@ -386,8 +385,8 @@ namespace AISwitch
             ProviderStatus ps = status == null ? null : status.Find("claude");
             string next = ps == null ? null : NextFree(ps);
             if (busy || InModal) Balloon("AI Switch", L.T("Hozir boshqa amal bajarilmoqda — birozdan keyin qayta bosing."), ToolTipIcon.Info, null);
-            else if (ps == null) Balloon("AI Switch", L.T("Holat hali o'qilmadi — birozdan keyin qayta bosing."), ToolTipIcon.Info, null);
-            else if (ps.Accounts.Count < 2) Balloon("AI Switch", L.T("Ikkinchi akkaunt qo'shilmagan. Oynani ochish uchun bosing."), ToolTipIcon.Info, () => ShowWindow(null));
+            else if (status == null) Balloon("AI Switch", L.T("Holat hali o'qilmadi — birozdan keyin qayta bosing."), ToolTipIcon.Info, null);
+            else if (ps == null || ps.Accounts.Count < 2) Balloon("AI Switch", L.T("Ikkinchi akkaunt qo'shilmagan. Oynani ochish uchun bosing."), ToolTipIcon.Info, () => ShowWindow(null));
             else if (next == null) Balloon("AI Switch", L.T("O'tish uchun boshqa akkaunt yo'q (qolganlari alohida oynada)."), ToolTipIcon.Info, null);
             else Switch("claude", next, true);
         }
@@ -916,7 +915,11 @@ namespace AISwitch
             foreach (ProviderStatus p in ps)
             {
                 Account a = p.ActiveAccount;
-                if (a == null) { m.Items.Add(new ToolStripMenuItem(p.Title + ": " + L.T("faol akkaunt aniqlanmadi")) { Enabled = false }); continue; }
+                if (a == null)
+                {
+                    m.Items.Add(new ToolStripMenuItem(ps.Count > 1 ? p.Title + ": " + L.T("faol akkaunt aniqlanmadi") : L.T("Faol akkaunt aniqlanmadi")) { Enabled = false });
+                    continue;
+                }
                 foreach (Meter mt in Meter.Of(a))
                     m.Items.Add(Menus.Meter((ps.Count > 1 ? p.Title + " · " : "") + mt.Label, Fmt.Pct(mt.W), Fmt.PctText(mt.W), Meter.ResetShort(mt.W, false)));
             }
