@@ -358,10 +358,10 @@ namespace AISwitch
             get
             {
                 string root;
-                // The trailing backslash is added to both paths so the prefix test respects folder
+                // The trailing separator is added to both paths so the prefix test respects folder
                 // boundaries. Root "C:\h\sessions\" matches "C:\h\sessions\work\claude" but not
                 // "C:\h\sessions2\x". Variables that are unset or hold invalid paths are skipped.
-                try { root = Path.GetFullPath(SessionsRoot).TrimEnd('\\') + "\\"; }
+                try { root = Path.GetFullPath(SessionsRoot).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar; }
                 catch { return false; }
                 foreach (string v in new[] { "CLAUDE_CONFIG_DIR", "CODEX_HOME" })
                 {
@@ -369,7 +369,7 @@ namespace AISwitch
                     if (string.IsNullOrEmpty(dir)) continue;
                     try
                     {
-                        if ((Path.GetFullPath(dir).TrimEnd('\\') + "\\").StartsWith(root, StringComparison.OrdinalIgnoreCase))
+                        if ((Path.GetFullPath(dir).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar).StartsWith(root, StringComparison.OrdinalIgnoreCase))
                             return true;
                     }
                     catch { }

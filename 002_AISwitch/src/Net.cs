@@ -165,7 +165,9 @@ namespace AISwitch
             // already has an extension is tried as is first, then with each extension appended.
             var exts = (Environment.GetEnvironmentVariable("PATHEXT") ?? ".COM;.EXE;.BAT;.CMD").Split(';');
             var have = exts.Where(e => e != "").ToList();
-            var dirs = (Environment.GetEnvironmentVariable("PATH") ?? "").Split(';');
+            var dirs = (Environment.GetEnvironmentVariable("PATH") ?? "").Split(Path.PathSeparator);
+            // Unix (mono): programs carry no extension, so "git.exe" is looked up as plain "git".
+            if (Path.PathSeparator == ':') { name = Path.GetFileNameWithoutExtension(name); have = new List<string> { "" }; }
             foreach (var d0 in dirs)
             {
                 // Entries are trimmed and stripped of surrounding quotes, and empty ones are
@@ -348,8 +350,9 @@ namespace AISwitch
 
         public static string ExeDir
         {
-            // Directory of the running executable's main module, computed again on each access.
-            get { return Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName); }
+            // Directory of the program's own exe (under mono the main module is mono itself),
+            // computed again on each access.
+            get { return Path.GetDirectoryName(typeof(Sys).Assembly.Location); }
         }
 
         // AI_SWITCH_HOME berilganda global nomga (mutex/pipe) uning xeshi

@@ -87,7 +87,8 @@ namespace AISwitch {
             List<BrowserProfile> list = new List<BrowserProfile>();
             bool fake = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("AI_SWITCH_BROWSERS_ROOT"));
             foreach (string[] b in Known) {
-                string root = Path.Combine(BrowsersRoot, b[3]);
+                // The User Data paths are written with '\'; under mono on Linux that is no separator.
+                string root = Path.Combine(BrowsersRoot, b[3].Replace('\\', Path.DirectorySeparatorChar));
                 // A browser whose Local State is missing or unparsable contributes no profiles.
                 JObj local = Json.TryParseObj(Store.ReadText(Path.Combine(root, "Local State")));
                 if (local == null) continue;
