@@ -514,6 +514,8 @@ namespace AISwitch.Tests
             {
                 Assert.Equal("AI Switch 1.1.1", Run(sb, 0, "--version").Trim());
                 Assert.Contains("aiswitch use <name>          switch to a specific account", Run(sb, 0, "help"));
+                Assert.Equal(Run(sb, 0, "help"), Run(sb, 0, "/?"));
+                Assert.Equal(Run(sb, 0, "help"), Run(sb, 0, "?"));
                 License.KeysOverride = new string[0];
                 Assert.Contains("Unknown command: nope", Run(sb, 2, "nope"));
             }

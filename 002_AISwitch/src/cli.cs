@@ -147,7 +147,7 @@ namespace AISwitch
             // false.
             switch (cmd)
             {
-                case "help": case "-h": case "--help": case "?": case "version": case "--version":
+                case "help": case "-h": case "--help": case "?": case "/?": case "version": case "--version":
                 case "license": case "doctor": case "install": case "uninstall":
                 case "install-hooks": case "uninstall-hooks": case "update": case "channel":
                 case "get": case "migrate": case "remove":
@@ -394,7 +394,7 @@ namespace AISwitch
                 case "uninstall-hooks":
                     foreach (string w in ClaudeProvider.PatchSettings(false, Sys.CliLaunchPath)) Say(" - " + w);
                     return 0;
-                case "help": case "-h": case "--help": case "/?":
+                case "help": case "-h": case "--help": case "/?": case "?":
                     Help();
                     return 0;
                 default:
