@@ -469,9 +469,9 @@ internal class ClaudeLive
 	public string Org;
 	public string OrgSource;
 	public bool HasRefresh;
-	public object RefreshExp;
+	public DateTime? RefreshExp;
 	public string RefreshToken, AccessToken;
-	public object AccessExp;
+	public DateTime? AccessExp;
 	public string Block;
 	public string BlockOrg;
 	public string AccountUuid, Email;
