@@ -43,20 +43,23 @@ namespace AISwitch.Tests
 
         /// <summary>Runs aiswitch as the exe does; returns the exit code and what it printed.
         /// Main sets Console.OutputEncoding, which under mono opens a new writer on file
-        /// descriptor 1, so for the run fd 1 also points at a file, read after it.</summary>
+        /// descriptor 1, so for the run fd 1 also points at a file, read after it. stdin goes to
+        /// fd 0 the same way, where statusline, hook and child programs read it.</summary>
         public int Run(out string output, string stdin, params string[] args)
         {
             var o = Console.Out; var e = Console.Error; var i = Console.In;
             var w = new StringWriter();
             var file = Path.Combine(Root, "stdout.txt");
             o.Flush();
-            int keep = dup(1);
+            int keep = dup(1), keepIn = dup(0);
             using (var fs = File.Create(file)) dup2(fs.SafeFileHandle.DangerousGetHandle().ToInt32(), 1);
+            File.WriteAllText(file + ".in", stdin ?? "");
+            using (var fs = File.OpenRead(file + ".in")) dup2(fs.SafeFileHandle.DangerousGetHandle().ToInt32(), 0);
             Console.SetOut(w); Console.SetError(w); Console.SetIn(new StringReader(stdin ?? ""));
             try { return (int)typeof(Cli).Assembly.EntryPoint.Invoke(null, new object[] { args }); }
             finally
             {
-                Console.Out.Flush(); dup2(keep, 1); close(keep);
+                Console.Out.Flush(); dup2(keep, 1); close(keep); dup2(keepIn, 0); close(keepIn);
                 Console.SetOut(o); Console.SetError(e); Console.SetIn(i); output = w.ToString() + File.ReadAllText(file);
             }
         }
