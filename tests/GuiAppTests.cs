@@ -190,7 +190,7 @@ namespace AISwitch.Tests
         {
             using (var g = new Gui())
             {
-                string data = Path.Combine(g.Sb.Root, "browsers", @"Google\Chrome\User Data");
+                string data = Path.Combine(g.Sb.Root, "browsers", "Google", "Chrome", "User Data");
                 Directory.CreateDirectory(data);
                 File.WriteAllText(Path.Combine(data, "Local State"), "{\"profile\":{\"info_cache\":{\"Default\":{\"name\":\"P1\",\"user_name\":\"p@x.example\"}}}}");
                 File.WriteAllText(Path.Combine(data, "chrome.exe"), "");

@@ -441,8 +441,7 @@ namespace AISwitch
                 if (force && !YesNo(L.F("{0} allaqachon bor. Qayta kirib, uning login'ini yangilaysizmi?", name), MessageBoxIcon.Question)) return;
             }
             else if (!YesNo(L.F("{0} akkauntiga brauzer orqali qayta kirasizmi? (Login muddati yangilanadi.)", name), MessageBoxIcon.Question)) return;
-            // Sys.CliLaunchPath, but beside this exe: under mono Sys.ExeDir is the runtime's folder.
-            string cli = Sys.Packaged ? Sys.CliLaunchPath : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Sys.CliExe);
+            string cli = Sys.CliLaunchPath;
             if (!File.Exists(cli)) { Notice(Sev.Error, L.T("Oynani ochib bo'lmadi"), L.F("Terminal buyrug'i topilmadi: {0}", cli)); return; }
             ProcessStartInfo psi = Sys.Psi(cli, "add " + pid + " " + name + (force ? " -Force" : "") + " --pause");
             psi.UseShellExecute = true;
