@@ -668,7 +668,8 @@ namespace AISwitch
             string v = Ask(L.T("Sokin soatlar"), L.T("Bu vaqtda bildirishnoma ham, webhook ham yuborilmaydi. Masalan: 22:00-08:00. Bo'sh qoldirsangiz - o'chiq."),
                 Settings.GetPath(Settings.AlertQuiet, ""),
                 s => s == "" || Settings.ParseQuiet(s, out a, out b) ? null : L.T("Sokin soatlar: BB:DD-BB:DD, masalan 22:00-08:00 (o'chirish: off)"));
-            if (v != null) Save(() => Settings.SetPath(Settings.AlertQuiet, v == "" ? "" : Settings.ParseQuiet(v, out a, out b) ? Settings.FormatQuiet(a, b) : v));
+            // The check ran last on the accepted text, so a and b are its two ends.
+            if (v != null) Save(() => Settings.SetPath(Settings.AlertQuiet, v == "" ? "" : Settings.FormatQuiet(a, b)));
             Sync();
         }
 
@@ -696,7 +697,7 @@ namespace AISwitch
             });
         }
 
-        // Settings' failures: a message box titled as the action.
+        // A setting that cannot be written is reported in a message box.
         void Save(Action a)
         {
             try { a(); }
@@ -727,9 +728,9 @@ namespace AISwitch
         }
 
         /// <summary>
-        /// Activates key (null: the saved one), first releasing the device release names. A full
-        /// device list offers to release the oldest other computer and try again. then runs after
-        /// the outcome is shown.
+        /// Activates key (null: the saved one), after releasing the device named by release, if
+        /// any. When all seats are taken it offers to release the least recently used other
+        /// computer and tries again. then runs once the outcome has been shown.
         /// </summary>
         void Activate(string key, string release, Action then)
         {
