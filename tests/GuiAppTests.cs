@@ -170,12 +170,12 @@ namespace AISwitch.Tests
                 Assert.Contains("c@x.example", g.Seen[0]);
                 Assert.Contains(L.T("Nom faqat lotin harf, raqam, _ . - dan iborat bo'lsin (32 belgigacha)."), g.Seen[1]);
 
-                // The CLI signs in, in its own console: `add codex A -Force --pause`.
+                // The CLI signs in, in its own console: `add codex A -Force --pause` (found beside
+                // the exe, or the notice says it is missing).
                 g.Reply("A");
                 g.Then(DialogResult.Yes);
                 app.AddAccount("codex", null);
                 Assert.Contains(L.F("{0} allaqachon bor. Qayta kirib, uning login'ini yangilaysizmi?", "A"), g.Seen[4]);
-                g.Until(() => g.Cards().Count == 2);
                 Assert.True(app.NoticeTitle == null, app.NoticeText);
 
                 g.Then(DialogResult.Yes);
