@@ -463,9 +463,11 @@ namespace AISwitch.Tests
             {
                 License.KeysOverride = new string[0];
                 Saved(sb, "A", "a@x.example");
+                sb.Run("install-hooks");
                 string o;
                 sb.Run(out o, null, "doctor");
                 Assert.Contains("not installed: " + Path.GetDirectoryName(typeof(Cli).Assembly.Location), o);
+                Assert.Contains("The Claude Code status line and hook are installed.", o);
                 Assert.Contains("Report saved: " + P(sb, "r.txt"), Run(sb, 0, "doctor", "--out", P(sb, "r.txt")));
                 var text = File.ReadAllText(P(sb, "r.txt"));
                 Assert.StartsWith("AI Switch diagnostic report", text);

@@ -251,7 +251,7 @@ namespace AISwitch
                 // "C:/Tools/aiswitch.exe" statusline gives C:\Tools\aiswitch.exe, while an
                 // unquoted command is skipped without a row.
                 Match m = Regex.Match(c, "^\\s*\"([^\"]+)\"");
-                string exe = m.Success ? m.Groups[1].Value.Replace('/', '\\') : null;
+                string exe = m.Success ? m.Groups[1].Value.Replace('/', Path.DirectorySeparatorChar) : null;
                 if (exe == null) continue;
                 if (!File.Exists(exe)) { stale++; o.Add(Warn, L.F("Claude Code sozlamasidagi status line yoki hook mavjud bo'lmagan faylga qaragan: {0}", exe), L.T("Yangilash: aiswitch install-hooks")); }
                 else if (!Sys.IsOwnCli(exe)) otherCli++;
