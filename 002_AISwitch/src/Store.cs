@@ -207,7 +207,8 @@ namespace AISwitch
         public static void DeleteProfile(string pid, string name)
         {
             AssertName(name);
-            File.Delete(ProfilePath(pid, name));
+            var p = ProfilePath(pid, name);
+            if (File.Exists(p)) File.Delete(p);
         }
 
         public static bool ValidName(string name) { return Contexts.ValidName(name); }
