@@ -371,14 +371,17 @@ namespace AISwitch.Tests
                 g.Reply("22:00-07:00");
                 g.Press(L.T("Sokin soatlarni o'zgartirish"));
                 Assert.NotEqual("", Settings.GetPath("alerts.quiet", ""));
+                g.Reply("off");                                       // as the quiet-hours refusal names it
+                g.Press(L.T("Sokin soatlarni o'zgartirish"));
+                Assert.Equal("", Settings.GetPath("alerts.quiet", ""));
 
                 g.Reply("http://127.0.0.1:" + port + "/t");
                 g.Press(L.T("Webhook manzilini o'zgartirish"));
                 Assert.Equal("http://127.0.0.1:" + port + "/t", Settings.Webhook);
                 g.Then(DialogResult.OK);
                 g.Press(L.T("Webhook manziliga sinov xabarini yuborish"));
-                g.Until(() => g.Seen.Count == 6 && !app.AlertTesting);
-                Assert.Contains(L.T("Sinov xabari yuborildi."), g.Seen[5]);
+                g.Until(() => g.Seen.Count == 7 && !app.AlertTesting);
+                Assert.Contains(L.T("Sinov xabari yuborildi."), g.Seen[6]);
                 Assert.Contains(L.T("Sinov xabari"), got);
             }
             http.Close();

@@ -667,9 +667,9 @@ namespace AISwitch
             int a = 0, b = 0;
             string v = Ask(L.T("Sokin soatlar"), L.T("Bu vaqtda bildirishnoma ham, webhook ham yuborilmaydi. Masalan: 22:00-08:00. Bo'sh qoldirsangiz - o'chiq."),
                 Settings.GetPath(Settings.AlertQuiet, ""),
-                s => s == "" || Settings.ParseQuiet(s, out a, out b) ? null : L.T("Sokin soatlar: BB:DD-BB:DD, masalan 22:00-08:00 (o'chirish: off)"));
-            // The check ran last on the accepted text, so a and b are its two ends.
-            if (v != null) Save(() => Settings.SetPath(Settings.AlertQuiet, v == "" ? "" : Settings.FormatQuiet(a, b)));
+                s => s == "" || s.ToLowerInvariant() == "off" || Settings.ParseQuiet(s, out a, out b) ? null : L.T("Sokin soatlar: BB:DD-BB:DD, masalan 22:00-08:00 (o'chirish: off)"));
+            // Empty or "off" (as the message says) turns them off.
+            if (v != null) Save(() => Settings.SetPath(Settings.AlertQuiet, Settings.ParseQuiet(v, out a, out b) ? Settings.FormatQuiet(a, b) : ""));
             Sync();
         }
 
