@@ -28,6 +28,8 @@ namespace AISwitch.Tests
             readonly Queue<Action<Form>> answers = new Queue<Action<Form>>();
             readonly HashSet<Form> done = new HashSet<Form>();
             readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+            Form unanswered;
+            DateTime since;
 
             public Gui(bool licensed = true, bool setupDone = true)
             {
@@ -37,7 +39,15 @@ namespace AISwitch.Tests
                 timer.Tick += delegate
                 {
                     Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal && x.Visible && !done.Contains(x));
-                    if (f == null || answers.Count == 0) return;
+                    if (f == null) { unanswered = null; return; }
+                    if (answers.Count == 0)
+                    {
+                        // A dialog nobody expected is closed after a while, so the test fails on
+                        // its assertions instead of hanging in the dialog's loop.
+                        if (unanswered != f) { unanswered = f; since = DateTime.Now; }
+                        if ((DateTime.Now - since).TotalSeconds < 10) return;
+                        answers.Enqueue(x => { Seen.Add("(unexpected)"); x.Close(); });
+                    }
                     done.Add(f);
                     Seen.Add(f.Text + ": " + TextOf(f));
                     answers.Dequeue()(f);
