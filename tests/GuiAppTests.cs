@@ -1,7 +1,7 @@
 // The window program through TrayApp and its real pages, under Xvfb, in a sandbox home. A timer
 // answers each modal dialog (setup pages, prompts, message boxes, the save dialog) as it opens and
-// records its text. HTTP goes to a closed local port, so no test reaches a network host; the
-// licence server therefore refuses as it does everywhere here. Loopback stays direct (webhook).
+// records its text. HTTP goes to a closed local port (Sandbox), so the licence server refuses as
+// it does everywhere here.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,8 +18,6 @@ namespace AISwitch.Tests
     [Collection("Sandbox")]
     public class GuiAppTests
     {
-        static GuiAppTests() { WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:9", true); }
-
         sealed class Gui : IDisposable
         {
             public readonly Sandbox Sb = new Sandbox();

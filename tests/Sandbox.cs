@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Runtime.InteropServices;
 using Xunit;
 
@@ -19,6 +20,10 @@ namespace AISwitch.Tests
         readonly Dictionary<string, string> saved = new Dictionary<string, string>();
 
         public string Home { get { return Path.Combine(Root, "home"); } }
+
+        // Every HTTP request of a test goes to a closed local port, so none reaches a network
+        // host; loopback stays direct (the webhook listeners).
+        static Sandbox() { WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:9", true); }
 
         public Sandbox()
         {
