@@ -610,18 +610,6 @@ namespace AISwitch
             return Normalize(o, Ts.NowMs, "api");
         }
 
-        private static Usage ToUsage(JObj u)
-        {
-            if (u == null) return null;
-            var r = new Usage { Source = u.Str("source"), T = Ts.From(u["t"]) };
-            foreach (var o in u.Arr("windows") ?? new List<object>())
-            {
-                var w = o as JObj; if (w == null) continue;
-                r.Windows.Add(new Win { Kind = w.Str("kind"), Label = w.Str("label"), Pct = w.Num("used_percentage"), ResetsAt = Ts.From(w["resets_at"]) });
-            }
-            return r;
-        }
-
         // Server javobi va status line keshidan yangirog'i.
         private static JObj BestUsage(string org)
         {
@@ -739,7 +727,7 @@ namespace AISwitch
                 Store.WriteAtomic(CachePath(live.Org), Json.Write(u, false));
                 if (res.Name != null) AppendHistory(res.Name, u);
             }
-            var us = ToUsage(u ?? BestUsage(live.Org));
+            var us = CodexProvider.ToUsage(u ?? BestUsage(live.Org));
             var parts = new List<string> { res.Name ?? L.T("akkaunt?") };
             var s = us == null ? null : us.Find("session");
             var w = us == null ? null : us.Find("weekly");
@@ -797,7 +785,7 @@ namespace AISwitch
             foreach (var n in idx.Names(PID))
             {
                 if (n == exclude || Contexts.SlotOf(PID, n) != null) continue;
-                var u = ToUsage(BestUsage((idx.Get(PID, n) ?? new JObj()).Str(Mark)));
+                var u = CodexProvider.ToUsage(BestUsage((idx.Get(PID, n) ?? new JObj()).Str(Mark)));
                 double pct = 50; // kesh yo'q - noma'lum
                 if (u != null)
                 {
@@ -863,7 +851,7 @@ namespace AISwitch
                 {
                     Provider = PID, Name = n, Email = m.Str("email"), Active = active, Plan = m.Str("plan"),
                     LoginExp = active && res.By != "block" ? live.RefreshExp : Ts.From(m["loginExp"]),
-                    Usage = ToUsage(BestUsage(m.Str(Mark))),
+                    Usage = CodexProvider.ToUsage(BestUsage(m.Str(Mark))),
                     History = History.Read(PID, n, 31),
                     Slot = Contexts.SlotOf(PID, n)
                 });
