@@ -158,6 +158,11 @@ namespace AISwitch.Tests
                 menu.Items.Cast<ToolStripItem>().First(i => i.Text == "B").PerformClick();
                 menu.Close();
                 g.Until(() => g.Card("B").P.Active);
+                // It opens again with fresh content.
+                app.ShowMenu(System.Drawing.Point.Empty);
+                Assert.True(menu.Items.Cast<ToolStripItem>().First(i => i.Text == "A").Enabled);
+                Assert.False(menu.Items.Cast<ToolStripItem>().First(i => i.Text == "B").Enabled);
+                menu.Close();
             }
         }
 

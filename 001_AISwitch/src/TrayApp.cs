@@ -900,8 +900,11 @@ namespace AISwitch
 
         void FillMenu(ContextMenuStrip m)
         {
-            Menus.FreeImages(m.Items);
+            // The old images are freed only once their items have left the strip, which lays
+            // itself out again as each one goes.
+            var old = new ToolStripItemCollection(m, m.Items.Cast<ToolStripItem>().ToArray());
             m.Items.Clear();
+            Menus.FreeImages(old);
             if (pending)
             {
                 m.Items.Add(Menus.Item(L.T("Sozlashni boshlash"), GSettings, th, delegate { StartSetup(); }));
