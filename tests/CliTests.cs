@@ -476,16 +476,30 @@ namespace AISwitch.Tests
             }
         }
 
+        /// <summary>aiswitch as installed: loaded from the install folder into a domain whose base
+        /// it is, so its entry point and the libraries it loads are the installed copies.</summary>
+        public sealed class InstalledCli : MarshalByRefObject
+        {
+            public int Main(string[] args) { License.KeysOverride = new string[0]; return (int)typeof(Cli).Assembly.EntryPoint.Invoke(null, new object[] { args }); }
+        }
+
         [Fact]
         public void InstallCopiesTheProgramAndUninstallAsksFirst()
         {
-            using (var sb = new Sandbox())
+            using (var sb = CopilotCursorTests.Make())
             {
                 InstallDirs(sb);
                 var o = Run(sb, 0, "install", "--desktop");
                 Assert.Contains("Files copied: " + P(sb, "inst"), o);
                 Assert.Contains("Installed: AI Switch 1.1.1", o);
                 Assert.True(File.Exists(P(sb, "inst", "aiswitch.exe")));
+                // The installed copy reads Cursor's sign-in with the libraries copied beside it.
+                var dom = AppDomain.CreateDomain("installed", null, new AppDomainSetup { ApplicationBase = P(sb, "inst"), ConfigurationFile = P(sb, "inst", "aiswitch.exe.config") });
+                File.Copy(typeof(InstalledCli).Assembly.Location, P(sb, "inst", "AISwitch.Tests.dll"), true);
+                var cli = (InstalledCli)dom.CreateInstanceAndUnwrap(typeof(InstalledCli).Assembly.FullName, typeof(InstalledCli).FullName);
+                Assert.Equal(0, sb.Run(out o, null, () => cli.Main(new[] { "status" })));
+                AppDomain.Unload(dom);
+                Assert.Contains("jo@x.example", o);
                 Feed(sb, 1, "n\n", "uninstall");
                 Assert.True(File.Exists(P(sb, "inst", "aiswitch.exe")));
                 Assert.Contains("Saved logins were kept", Feed(sb, 0, "y\nn\n", "uninstall"));

@@ -11,7 +11,7 @@ namespace AISwitch.Tests
     public class CopilotCursorTests
     {
         // Two gh logins (alice active) in the stubs/gh file, a Cursor sign-in database, both usage fakes.
-        static Sandbox Make(bool cursorLogin = true)
+        internal static Sandbox Make(bool cursorLogin = true)
         {
             var sb = new Sandbox();
             License.KeysOverride = new string[0];

@@ -52,6 +52,12 @@ namespace AISwitch.Tests
         /// fd 0 the same way, where statusline, hook and child programs read it.</summary>
         public int Run(out string output, string stdin, params string[] args)
         {
+            return Run(out output, stdin, () => (int)typeof(Cli).Assembly.EntryPoint.Invoke(null, new object[] { args }));
+        }
+
+        /// <summary>The same for another entry point (an installed copy's).</summary>
+        public int Run(out string output, string stdin, Func<int> main)
+        {
             var o = Console.Out; var e = Console.Error; var i = Console.In;
             var w = new StringWriter();
             var file = Path.Combine(Root, "stdout.txt");
@@ -61,7 +67,7 @@ namespace AISwitch.Tests
             File.WriteAllText(file + ".in", stdin ?? "");
             using (var fs = File.OpenRead(file + ".in")) dup2(fs.SafeFileHandle.DangerousGetHandle().ToInt32(), 0);
             Console.SetOut(w); Console.SetError(w); Console.SetIn(new StringReader(stdin ?? ""));
-            try { return (int)typeof(Cli).Assembly.EntryPoint.Invoke(null, new object[] { args }); }
+            try { return main(); }
             finally
             {
                 Console.Out.Flush(); dup2(keep, 1); close(keep); dup2(keepIn, 0); close(keepIn);

@@ -133,6 +133,13 @@ namespace AISwitch
                     try { string s = Path.Combine(src, doc); if (File.Exists(s)) File.Copy(s, Path.Combine(dir, doc), true); }
                     catch { }
                 }
+                foreach (string lib in Directory.GetFiles(src, "*.dll").Concat(Directory.GetFiles(src, "*.exe.config")))
+                {
+                    // The libraries the exes load (SQLite for Cursor) and their config files go
+                    // beside them the same way.
+                    try { File.Copy(lib, Path.Combine(dir, Path.GetFileName(lib)), true); }
+                    catch { }
+                }
                 steps.Add(L.F("Fayllar nusxalandi: {0}", dir));
             }
 
