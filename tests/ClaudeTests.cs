@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using Xunit;
 
@@ -278,6 +279,24 @@ namespace AISwitch.Tests
                 Assert.Contains("The current login could not be confirmed - no account was overwritten; it was backed up: ", o);
                 Assert.Equal(saved, Store.ReadProfile("claude", "A").Str("credentials"));
                 Assert.Single(Directory.GetFiles(Path.Combine(sb.Home, "backups", "claude")));
+            }
+        }
+
+        [Fact]
+        public void StaleMarkerBesideAnotherAccountsBlockIsBackedUpNotSaved()
+        {
+            using (var sb = Make(true))
+            {
+                sb.Run("use", "A");
+                var saved = Store.ReadProfile("claude", "A").Str("credentials");
+                // A sign-in in Claude Code itself keeps the marker AI Switch wrote for A.
+                Login("z@x.example pro");
+                var zed = Json.ParseObj(Cred(sb)).Obj("claudeAiOauth").Str("refreshToken");
+                Assert.Contains("The current login could not be confirmed - no account was overwritten", sb.Run("use", "B"));
+                Assert.Equal(saved, Store.ReadProfile("claude", "A").Str("credentials"));
+                var entropy = (byte[])typeof(Store).GetField("ProfileEntropy", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                var backup = Directory.GetFiles(Path.Combine(sb.Home, "backups", "claude")).Single();
+                Assert.Contains(zed, Store.Unprotect(File.ReadAllText(backup), entropy));
             }
         }
 

@@ -257,6 +257,9 @@ namespace AISwitch
             if (string.IsNullOrEmpty(want.RefreshToken + want.AccessToken) || string.IsNullOrEmpty(org)) throw BadProfile(target);
             var live = ReadLive(null);
             var res = Resolve(live, idx);
+            // A marker whose tokens match no profile, beside a block of another account, is no
+            // proof either (a sign-in that rewrote only the tokens): the login is not confirmed.
+            if (res.By == "org" && live.BlockOrg != null && live.BlockOrg != live.CredOrg) res.By = "block";
             var result = new SwitchResult { Provider = PID, From = res.Name, To = target, Email = meta.Str("email") };
             var env = Sys.EnvSet("CLAUDE_CODE_OAUTH_TOKEN", "ANTHROPIC_API_KEY", "ANTHROPIC_AUTH_TOKEN");
             if (env.Count > 0) result.Warnings.Add(L.F("DIQQAT: bu o'zgaruvchilar login'dan ustun turadi va almashtirishni bekor qiladi: {0}", string.Join(", ", env)));
