@@ -436,6 +436,9 @@ namespace AISwitch.Tests
             {
                 var app = g.Start();
                 g.Win.Shell.Select("about", false);
+                // The legal rows: both documents stand beside the exes.
+                Assert.Equal("EULA.md", g.Named<ActionRow>(L.T("Foydalanish shartlari")).Desc);
+                Assert.Equal("PRIVACY.md", g.Named<ActionRow>(L.T("Maxfiylik siyosati")).Desc);
                 g.Press(L.T("Diagnostika hisobotini nusxalash"));
                 ActionRow report = g.Named<ActionRow>(L.T("Diagnostika hisoboti"));
                 g.Until(() => report.Desc.StartsWith(L.T("Nusxalandi. Endi uni xabarga qo'ying (Ctrl+V) va yuborishdan oldin ko'zdan kechiring.")));
