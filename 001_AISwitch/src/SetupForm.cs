@@ -29,12 +29,6 @@ namespace AISwitch {
         public bool Offscreen { get; private set; }
 
         protected override bool ShowWithoutActivation { get { return Offscreen; } }
-
-        // Esc closes the page as its Exit button does.
-        protected override bool ProcessCmdKey(ref Message msg, Keys keyData) {
-            if (keyData == Keys.Escape) { Close(); return true; }
-            return base.ProcessCmdKey(ref msg, keyData);
-        }
     }
 
     /// Setup.Show javobi: Lang - til tanlandi (qayta ko'rsatiladi), Key - faollashtirish kerak.

@@ -649,10 +649,9 @@ namespace AISwitch
         public override List<string> FetchUsage(bool force)
         {
             var log = new List<string>();
-            if (Settings.UsageLocal) { log.Add(LocalOnlyNote); return log; }
-            if (!Channel.ServiceEnabled(PID)) { log.Add(Channel.DisabledNote(Title)); return log; }
+            var note = CopilotProvider.Blocked(Title, PID, UsageFakeEnv);
+            if (note != null) { log.Add(note); return log; }
             var minI = Channel.MinIntervalSec(PID, 120);
-            if (Store.Offline && !Http.Faked(UsageFakeEnv)) { log.Add(L.T("AI_SWITCH_OFFLINE: serverga so'rov yuborilmadi")); return log; }
             var idx = Index.Load();
             var live = ReadLive(null);
             var res = Resolve(live, idx);
@@ -713,9 +712,10 @@ namespace AISwitch
         // ------------------------------------------------------------- status line, hook
 
         /// <summary>
-        /// Claude Code runs this often, so it reads files only. The payload's rate_limits become
-        /// the account's local usage and a history point; the line shows the account and its
-        /// 5-hour and weekly use. In a slot window CLAUDE_CONFIG_DIR names that window's login.
+        /// Claude Code runs this often, so it sends no request. The payload's rate_limits are
+        /// written to the account's usage cache and become a history point; the line shows the
+        /// account and its 5-hour and weekly use. In a slot window CLAUDE_CONFIG_DIR names that
+        /// window's login.
         /// </summary>
         public static string Statusline(string stdin)
         {

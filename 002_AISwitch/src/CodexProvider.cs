@@ -959,4 +959,12 @@ namespace AISwitch
             return best;
         }
     }
+
+    /// <summary>What CodexProvider.Parse reads from an auth.json; Text is null when there is no login file.</summary>
+    internal class CodexLive
+    {
+        public string Path, Text, AuthMode, AccountId, RefreshToken, AccessToken, Email, Plan;
+        public bool HasApiKey;
+        public DateTime? AccessExp;
+    }
 }

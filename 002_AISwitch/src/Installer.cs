@@ -539,9 +539,7 @@ namespace AISwitch
             {
                 // The data folder is removed recursively; a failure becomes a step message instead
                 // of an exception.
-                // Store.Home would create the folder again, so the path is read once, before the delete.
-                string home = Store.Home;
-                try { Directory.Delete(home, true); steps.Add(L.F("Saqlangan login'lar va sozlamalar o'chirildi: {0}", home)); }
+                try { Directory.Delete(Store.Home, true); steps.Add(L.F("Saqlangan login'lar va sozlamalar o'chirildi: {0}", Store.Home)); }
                 catch (Exception ex) { steps.Add(L.F("Ma'lumot papkasi o'chmadi: {0}", ex.Message)); }
             }
             else steps.Add(L.F("Saqlangan login'lar joyida qoldi: {0} (qayta o'rnatsangiz tiklanadi).", Store.Home));

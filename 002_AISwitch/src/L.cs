@@ -39,8 +39,7 @@ namespace AISwitch
 
         public static string F(string uzFormat, params object[] args)
         {
-            try { return string.Format(T(uzFormat), args); }
-            catch (FormatException) { return string.Format(uzFormat, args); }
+            return string.Format(T(uzFormat), args);
         }
 
         /// <summary>The operating system's language when nothing else chose one.</summary>

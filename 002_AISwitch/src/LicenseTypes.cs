@@ -44,12 +44,4 @@ namespace AISwitch
         public LicenseRequired(string feature)
             : base(L.T("Litsenziya kerak: Sozlamalar → Litsenziya yoki aiswitch license set <kalit>.")) { Feature = feature; }
     }
-
-    /// <summary>What CodexProvider.Parse reads from an auth.json; Text is null when there is no login file.</summary>
-    internal class CodexLive
-    {
-        public string Path, Text, AuthMode, AccountId, RefreshToken, AccessToken, Email, Plan;
-        public bool HasApiKey;
-        public DateTime? AccessExp;
-    }
 }

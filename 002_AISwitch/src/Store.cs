@@ -28,9 +28,7 @@ namespace AISwitch
             get
             {
                 var h = Environment.GetEnvironmentVariable("AI_SWITCH_HOME");
-                if (string.IsNullOrEmpty(h)) h = Path.Combine(UserProfile, ".ai-switch");
-                Directory.CreateDirectory(h);
-                return h;
+                return string.IsNullOrEmpty(h) ? Path.Combine(UserProfile, ".ai-switch") : h;
             }
         }
 
