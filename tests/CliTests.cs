@@ -355,6 +355,14 @@ namespace AISwitch.Tests
                 Run(sb, 0, "ctx", "set", "work", "--gh", "-", "--git-email", "jane@work.example");
                 Assert.Contains("  work  Codex A · git <jane@work.example>", Run(sb, 0, "context", "list"));
                 Assert.Contains("Codex account is not saved: Z", Run(sb, 1, "context", "add", "x", "--codex", "Z"));
+                // Neither a file that cannot be read for a moment nor a half-written one is rewritten without its contexts.
+                var file = Path.Combine(sb.Home, "contexts.json");
+                using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.None))
+                    Run(sb, 1, "context", "add", "x", "--gh", "octo");
+                var text = File.ReadAllText(file);
+                File.WriteAllText(file, text.Substring(0, text.Length / 2));
+                Assert.Contains("Could not read file: " + file, Run(sb, 1, "context", "add", "x", "--gh", "octo"));
+                File.WriteAllText(file, text);
                 License.KeysOverride = null;
                 Run(sb, 0, "context", "remove", "work");
                 Assert.Contains("No contexts yet.", Run(sb, 0, "context", "list"));

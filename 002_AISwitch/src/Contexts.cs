@@ -67,13 +67,11 @@ namespace AISwitch
 
         static JObj Load()
         {
-            JObj root = null;
-            // Any read or parse exception is swallowed, and a null result is handled the same way.
-            // A missing or unreadable file therefore acts as an empty store, and the next Write
-            // replaces its content with only the items then in memory.
-            try { root = Json.TryParseObj(Store.ReadText(FilePath)); }
-            catch { }
-            if (root == null) return new JObj();
+            // Only a missing file acts as an empty store. A read failure propagates and an
+            // unparsable file throws, so no Write can replace content that was not read.
+            if (!File.Exists(FilePath)) return new JObj();
+            JObj root = Json.TryParseObj(Store.ReadText(FilePath));
+            if (root == null) throw new InvalidOperationException(L.F("Faylni o'qib bo'lmadi: {0}", FilePath));
             // A missing version counts as 0, so files stamped 0, 1 or 2 all load.
             double v = root.Num("v") ?? 0;
             // Throwing is needed because ToJ rebuilds every item from ContextItem fields.
