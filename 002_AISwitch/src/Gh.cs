@@ -70,16 +70,17 @@ namespace AISwitch
 				psi.EnvironmentVariables["GH_PROMPT_DISABLED"] = "1";
 				using (var p = Process.Start(psi))
 				{
-					// Stderr is read asynchronously while stdout is read to its end, so neither
-					// pipe fills up and blocks the child process.
+					// Stderr and stdout are both read asynchronously while the process is awaited,
+					// so neither pipe fills up and blocks the child process.
 					var et = p.StandardError.ReadToEndAsync();
-					stdout = p.StandardOutput.ReadToEnd();
+					var ot = p.StandardOutput.ReadToEndAsync();
 					if (!p.WaitForExit(20000))
 					{
 						try { p.Kill(); } catch { }
 						err = L.T("javob bermadi");
 						return false;
 					}
+					stdout = ot.Result ?? "";
 					stderr = et.Result ?? "";
 					if (p.ExitCode == 0) return true;
 					var es = stderr.Trim();
