@@ -306,6 +306,10 @@ namespace AISwitch.Tests
                 var o = Run(sb, 0, "sub", "add", "claude", "19,99", "usd", "--plan", "Pro", "--renews", "2027-01-10", "--yearly");
                 var id = Regex.Match(o, @"\(([0-9a-f]{6})\)").Groups[1].Value;
                 Assert.Contains(id + "  Claude · Pro", Run(sb, 0, "subs"));
+                // A file that cannot be read for a moment is not rewritten without its subscriptions.
+                using (new FileStream(Path.Combine(sb.Home, "subscriptions.json"), FileMode.Open, FileAccess.Read, FileShare.None))
+                    Run(sb, 1, "sub", "add", "codex", "20", "usd");
+                Assert.Contains(id + "  Claude · Pro", Run(sb, 0, "subs"));
                 Run(sb, 0, "sub", "remove", id);
                 Assert.Contains("No subscriptions yet.", Run(sb, 0, "sub"));
             }

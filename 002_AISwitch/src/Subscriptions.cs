@@ -53,13 +53,15 @@ namespace AISwitch
 
         static string FilePath { get { return Path.Combine(Store.Home, "subscriptions.json"); } }
 
-        public static List<Sub> Load()
+        public static List<Sub> Load() { return Load(false); }
+
+        static List<Sub> Load(bool strict)
         {
             var list = new List<Sub>();
             JObj o = null;
             // A missing or malformed file, or a failed read, leaves o null, so Load returns an
-            // empty list instead of throwing.
-            try { o = Json.TryParseObj(Store.ReadText(FilePath)); } catch { }
+            // empty list instead of throwing; in strict mode a failed read throws.
+            try { o = Json.TryParseObj(Store.ReadText(FilePath)); } catch { if (strict) throw; }
             var items = o == null ? null : o.Arr("items");
             if (items == null) return list;
             foreach (var it in items)
@@ -112,7 +114,7 @@ namespace AISwitch
             // each edit apply to the latest saved list.
             using (Store.Guard("Subs." + Store.HomeKey, 10000))
             {
-                var list = Load();
+                var list = Load(true);
                 f(list);
                 Save(list);
             }
