@@ -69,7 +69,10 @@ namespace AISwitch
         {
             using (Store.Guard("Labels." + Store.HomeKey, 10000))
             {
-                var all = Load();
+                // Only a missing file starts empty: one that cannot be read or parsed is not rewritten.
+                var text = Store.ReadText(FilePath);
+                var all = text == null ? new JObj() : Json.TryParseObj(text);
+                if (all == null) throw new InvalidOperationException(L.F("Faylni o'qib bo'lmadi: {0}", FilePath));
                 change(all);
                 Store.WriteAtomic(FilePath, Json.Write(all, true));
             }
