@@ -91,10 +91,10 @@ namespace AISwitch {
       int pad = UI.D(14), w = Width, hh = UI.D(10), rt = UI.D(4);
       using (var br = new SolidBrush(c)) g.FillEllipse(br, pad, hh, UI.D(28), UI.D(28));
       UI.Fill(g, new RectangleF(pad + UI.D(38), hh + UI.D(9), UI.D(160), UI.D(11)), rt, c);
-      // The two columns share the width left after both pads and one gap of cw.
-      int gy = hh + UI.D(36), cw = UI.D(12), col = (w - 2 * pad - cw) / 2;
+      // The two columns share the width left after both pads and one gap.
+      int gy = hh + UI.D(36), gap = UI.D(12), col = (w - 2 * pad - gap) / 2;
       for (int k = 0; k < 2; k++) {
-        int x = pad + k * (col + cw);
+        int x = pad + k * (col + gap);
         UI.Fill(g, new RectangleF(x, gy + UI.D(3), UI.D(56), UI.D(10)), rt, c);
         UI.Fill(g, new RectangleF(x + col - UI.D(28), gy + UI.D(3), UI.D(28), UI.D(10)), rt, c);
         UI.Fill(g, new RectangleF(x, gy + UI.D(20), col, UI.D(4)), UI.D(2), c);

@@ -1128,7 +1128,7 @@ namespace AISwitch
             UI.Bar(g, new RectangleF(r.X, r.Y + UI.D(20), r.Width, UI.D(4)), pct.HasValue ? (double?)shownPct : null, th.Track, th.Level(pct));
 
             int floor = r.Y + UI.D(26);
-            int ARH = UI.D(14);
+            int lineH = UI.D(14);
             int gap = UI.D(6);
             string left = Fmt.LeftText(m.W);
             // The long reset form is tried first. The shorter form is measured only when the reset
@@ -1151,12 +1151,12 @@ namespace AISwitch
             }
             if (resetW > 0)
             {
-                UI.Text(g, reset, tinyF, new Rectangle(r.X, floor, Math.Max(0, r.Width - (leftW > 0 ? leftW + gap : 0)), ARH),
+                UI.Text(g, reset, tinyF, new Rectangle(r.X, floor, Math.Max(0, r.Width - (leftW > 0 ? leftW + gap : 0)), lineH),
                         th.Muted, TextFormatFlags.Default);
             }
             if (left != null)
             {
-                UI.Text(g, left, tinyF, new Rectangle(r.Right - leftW, floor, leftW, ARH), th.Faint, TextFormatFlags.Right);
+                UI.Text(g, left, tinyF, new Rectangle(r.Right - leftW, floor, leftW, lineH), th.Faint, TextFormatFlags.Right);
             }
         }
 

@@ -250,11 +250,11 @@ namespace AISwitch
                 if (w.ResetsAt.HasValue && w.ResetsAt.Value > DateTime.Now && (first == null || w.ResetsAt.Value < first.ResetsAt.Value)) first = w;
             if (first == null) return r;
             string at = Fmt.Time(first.ResetsAt);
-            string pct = " (" + Fmt.Until(first.ResetsAt) + ")";
+            string until = " (" + Fmt.Until(first.ResetsAt) + ")";
             // Only the main part gets the labelled variants. A secondary part starts at the
             // shorter glyph form.
-            if (main) { r.Add(Tuple.Create(L.F("{0} limit {1} da tiklanadi", Fmt.Label(first), at) + pct, th.HeroMuted)); r.Add(Tuple.Create(L.F("{0} limit {1} da tiklanadi", Fmt.Label(first), at), th.HeroMuted)); }
-            r.Add(Tuple.Create("↻ " + at + pct, th.HeroMuted));
+            if (main) { r.Add(Tuple.Create(L.F("{0} limit {1} da tiklanadi", Fmt.Label(first), at) + until, th.HeroMuted)); r.Add(Tuple.Create(L.F("{0} limit {1} da tiklanadi", Fmt.Label(first), at), th.HeroMuted)); }
+            r.Add(Tuple.Create("↻ " + at + until, th.HeroMuted));
             r.Add(Tuple.Create("↻ " + at, th.HeroMuted));
             return r;
         }
@@ -469,10 +469,10 @@ namespace AISwitch
             // Pri 0 is never dropped; higher values are dropped first when space runs out.
             lines.Add(new Line { H = hT, Pri = 0, Draw = delegate(int y)
             {
-                int bg = Math.Min(UI.Measure(title, fT).Width + UI.D(2), tw);
-                UI.Text(g, title, fT, new Rectangle(tx, y, bg, hT), th.HeroText);
+                int titleW = Math.Min(UI.Measure(title, fT).Width + UI.D(2), tw);
+                UI.Text(g, title, fT, new Rectangle(tx, y, titleW, hT), th.HeroText);
                 if (emailSame)
-                    UI.Text(g, a.Email, fV, new Rectangle(tx + bg + UI.D(8), y + UI.D(1), tw - bg - UI.D(8), hT), th.HeroMuted);
+                    UI.Text(g, a.Email, fV, new Rectangle(tx + titleW + UI.D(8), y + UI.D(1), tw - titleW - UI.D(8), hT), th.HeroMuted);
             } });
             if (main && !Compact && !string.IsNullOrEmpty(a.Email) && !emailSame)
                 lines.Add(new Line { H = UI.D(17), Pri = 4, Draw = delegate(int y) { UI.Text(g, a.Email, fV, new Rectangle(tx, y - UI.D(1), tw, UI.D(17)), th.HeroMuted); } });

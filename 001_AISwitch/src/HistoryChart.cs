@@ -355,16 +355,16 @@ namespace AISwitch {
                     List<string> parts = new List<string>();
                     if (Bars) parts.Add(L.T("5 soat") + " " + (sess[hot] != null ? P0(sess[hot].Value) + "%" : "—"));
                     if (Line) parts.Add(L.T("hafta") + " " + (weekly[hot] != null ? P0(weekly[hot].Value) + "%" : "—"));
-                    string who = string.Join("  ·  ", parts);
-                    int wl = UI.Measure(who, UI.Semi(9f)).Width + UI.D(2);
+                    string vals = string.Join("  ·  ", parts);
+                    int valsW = UI.Measure(vals, UI.Semi(9f)).Width + UI.D(2);
                     int pl = UI.Measure(hp, f9).Width + UI.D(2);
                     // The right-hand block is capped at the space to the right of the text column.
-                    rightW = Math.Min(w - px - textX, wl + UI.D(10) + pl);
+                    rightW = Math.Min(w - px - textX, valsW + UI.D(10) + pl);
                     // The values are right-aligned at the padding, and the bin label is
                     // right-aligned 10 units to their left.
-                    UI.Text(g, who, UI.Semi(9f), new Rectangle(w - px - wl, ly - UI.D(9), wl, UI.D(LineH)),
+                    UI.Text(g, vals, UI.Semi(9f), new Rectangle(w - px - valsW, ly - UI.D(9), valsW, UI.D(LineH)),
                         th.Text, TextFormatFlags.Right);
-                    UI.Text(g, hp, f9, new Rectangle(w - px - rightW, ly - UI.D(9), Math.Max(0, rightW - wl - UI.D(10)), UI.D(LineH)),
+                    UI.Text(g, hp, f9, new Rectangle(w - px - rightW, ly - UI.D(9), Math.Max(0, rightW - valsW - UI.D(10)), UI.D(LineH)),
                         th.Muted, TextFormatFlags.Right);
                 } else {
                     // Legend widths are summed first so the legend can be right-aligned.

@@ -153,14 +153,12 @@ internal static class LabelDialog {
             swatches.Add(s);
             f.Controls.Add(s);
         }
-        foreach (Swatch to_link in swatches) {
-            // A per-iteration copy, so each handler refers to its own swatch.
-            Swatch rowItem = to_link;
-            rowItem.Click += delegate {
+        foreach (Swatch sw in swatches) {
+            sw.Click += delegate {
                 // Clicking the selected swatch clears the colour to null, and clicking any other
                 // swatch selects its key. Every swatch is then re-marked from color, so at most
                 // one stays ringed, and the preview repaints.
-                color = rowItem.Selected ? null : rowItem.Key;
+                color = sw.Selected ? null : sw.Key;
                 foreach (Swatch other in swatches) other.Selected = other.Key == color;
                 preview.Invalidate();
             };

@@ -606,10 +606,10 @@ namespace AISwitch {
             // runs to the right edge. For a Header without a glyph, cw is w minus UI.D(14).
             int cw = w - 2 * PadX - Indent;
             if (!Boxed) cw = w - PadX - Indent;
-            int th = UI.WrapHeight(Shown, TextFont, cw);
+            int textH = UI.WrapHeight(Shown, TextFont, cw);
             // A glyph guarantees at least UI.D(16) of height even for empty text. Boxed blocks add
             // 12 of padding above and below.
-            return Math.Max(Glyph != null ? UI.D(16) : 0, th) + 2 * PadY;
+            return Math.Max(Glyph != null ? UI.D(16) : 0, textH) + 2 * PadY;
         }
 
         protected override void OnPaint(PaintEventArgs e) {

@@ -133,13 +133,13 @@ namespace AISwitch {
 
          int tx = px + bd + UI.D(10);
          // The text column runs from 10 units past the tile to 10 units before Open.
-         int likz = Open.Left - UI.D(10);
+         int textRight = Open.Left - UI.D(10);
          // With an alias, the first line is the alias and the second is "email · where". Otherwise
          // the first line is the email and the second only the location.
-         bool namedResult = !string.IsNullOrEmpty(P.Alias);
-         UI.Text(g, namedResult ? P.Alias : P.Email, UI.Semi(10f), new Rectangle(tx, py - UI.D(3), likz - tx, UI.D(19)), th.Text);
-         UI.Text(g, (namedResult ? P.Email + " · " : "") + (P.Where ?? ""), UI.F(8.5f),
-                 new Rectangle(tx, py + UI.D(15), likz - tx, UI.D(15)), th.Muted);
+         bool hasAlias = !string.IsNullOrEmpty(P.Alias);
+         UI.Text(g, hasAlias ? P.Alias : P.Email, UI.Semi(10f), new Rectangle(tx, py - UI.D(3), textRight - tx, UI.D(19)), th.Text);
+         UI.Text(g, (hasAlias ? P.Email + " · " : "") + (P.Where ?? ""), UI.F(8.5f),
+                 new Rectangle(tx, py + UI.D(15), textRight - tx, UI.D(15)), th.Muted);
 
          if (P.Usage != null) {
             // The usage line sits 4 units below the tile, inside the extra 20 units HeightFor

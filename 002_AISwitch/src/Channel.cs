@@ -372,16 +372,16 @@ namespace AISwitch {
         /// <summary>Yangilanish fayli manzillari: har bir kanal manzili
         /// yonida (faqat https). Muhit fayli - yagona.</summary>
         internal static List<string> FileSources(string file) {
-            var keys = new List<string>();
+            var sources = new List<string>();
             // The name must pass FileRx, so it cannot carry a path or scheme; an invalid name
             // gives an empty list.
-            if (file == null || !FileRx.IsMatch(file)) return keys;
+            if (file == null || !FileRx.IsMatch(file)) return sources;
             var es = Env(FileEnv);
             if (es != null) {
                 // In test mode the archive is expected next to the environment channel file, and
                 // that is the only source.
-                keys.Add(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(es)), file));
-                return keys;
+                sources.Add(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(es)), file));
+                return sources;
             }
             foreach (var url in Brand.ChannelUrls) {
                 try {
@@ -389,10 +389,10 @@ namespace AISwitch {
                     // .../dir/channel.json gives .../dir/name.zip. Non-https results and malformed
                     // URLs are skipped.
                     var combined = new Uri(new Uri(url), file);
-                    if (combined.Scheme == Uri.UriSchemeHttps) keys.Add(combined.AbsoluteUri);
+                    if (combined.Scheme == Uri.UriSchemeHttps) sources.Add(combined.AbsoluteUri);
                 } catch (Exception) { }
             }
-            return keys;
+            return sources;
         }
         public static bool Revoked(string keyId) {
             var cur = Current;

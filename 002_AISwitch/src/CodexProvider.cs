@@ -285,10 +285,10 @@ namespace AISwitch
             }
 
             var text = prof.Str("auth");
-            var prev = Parse(text, null);
+            var want = Parse(text, null);
             // The stored text must parse and carry the account id recorded in Index. Otherwise
             // BadProfile is thrown before the live file is touched.
-            if (string.IsNullOrEmpty(prev.AccountId) || prev.AccountId != meta.Str("accountId"))
+            if (string.IsNullOrEmpty(want.AccountId) || want.AccountId != meta.Str("accountId"))
                 throw BadProfile(target);
 
             if (live.Text != null)
@@ -318,7 +318,7 @@ namespace AISwitch
                 var read = ReadLive(null);
                 // The re-read must show the same account id and refresh token as the profile, or
                 // the write counts as failed and is rolled back.
-                if (read.AccountId != prev.AccountId || read.RefreshToken != prev.RefreshToken)
+                if (read.AccountId != want.AccountId || read.RefreshToken != want.RefreshToken)
                     throw new InvalidOperationException(L.T("Yozishdan keyin tekshiruv o'tmadi - login fayli kutilganidek emas."));
             }
             catch (Exception e)
