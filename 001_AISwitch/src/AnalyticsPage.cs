@@ -286,14 +286,13 @@ namespace AISwitch
                     y += TextField.H + UI.D(10f);
                     return tb;
                 };
-                Func<string, string, TextField> a = add;
-                TextField fService = a(L.T("Xizmat (claude, codex, copilot, cursor yoki boshqa nom)"), "claude");
-                TextField fPlan = a(L.T("Tarif (ixtiyoriy)"), plan ?? "");
-                TextField fPrice = a(L.T("Narx, masalan 20 yoki 19.99"), "");
-                TextField fCur = a(L.T("Valyuta: USD, EUR, UZS ..."), "USD");
+                TextField fService = add(L.T("Xizmat (claude, codex, copilot, cursor yoki boshqa nom)"), "claude");
+                TextField fPlan = add(L.T("Tarif (ixtiyoriy)"), plan ?? "");
+                TextField fPrice = add(L.T("Narx, masalan 20 yoki 19.99"), "");
+                TextField fCur = add(L.T("Valyuta: USD, EUR, UZS ..."), "USD");
                 // Defaults to one month from today in the same invariant yyyy-MM-dd format that
                 // submit parses.
-                TextField fDate = a(L.T("Keyingi to'lov sanasi (YYYY-MM-DD, ixtiyoriy)"), DateTime.Today.AddMonths(1).ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
+                TextField fDate = add(L.T("Keyingi to'lov sanasi (YYYY-MM-DD, ixtiyoriy)"), DateTime.Today.AddMonths(1).ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
                 ChoiceRow cycle = new ChoiceRow(t, L.T("Davr"), new[] { "monthly", L.T("Oylik"), "yearly", L.T("Yillik") });
                 cycle.BackColor = t.Bg;
                 cycle.Value = "monthly";

@@ -851,10 +851,9 @@ namespace AISwitch
             else if (inLimit)
             {
                 Font semi = UI.Semi(8.5f);
-                string label = limitUntil.HasValue
+                string txt = limitUntil.HasValue
                     ? L.F("Limitda · ↻ {0}", Fmt.Time(limitUntil))
                     : L.T("Limitda");
-                string txt = label;
                 Size tsz = UI.Measure(txt, semi);
                 int chipW = tsz.Width + UI.D(16);
                 Size nsz = UI.Measure(TitleText, UI.Semi(10f));

@@ -435,7 +435,7 @@ namespace AISwitch {
         public static ToolStripMenuItem Sub(string text, string glyph, Theme t, IEnumerable<ToolStripItem> items) {
             // The parent has no click handler; its drop-down gets the same renderer and styling as
             // the root menu.
-            var parent = (ToolStripMenuItem)Item(text, glyph, t, null);
+            var parent = Item(text, glyph, t, null);
             var dd = new DropDownX(); Style(dd, t);
             foreach (ToolStripItem it in items) dd.Items.Add(it);
             parent.DropDown = dd; return parent;

@@ -133,8 +133,7 @@ namespace AISwitch {
 
       protected override void OnPaint(PaintEventArgs e) {
          Graphics g = e.Graphics;
-         Color backing = host.BackColor;
-         g.Clear(backing);
+         g.Clear(host.BackColor);
          g.SmoothingMode = SmoothingMode.AntiAlias;
          // Drawing the full host track shifted by -Left and -Top makes this slice line up exactly
          // with the host's own track.

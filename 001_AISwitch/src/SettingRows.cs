@@ -354,8 +354,7 @@ namespace AISwitch {
             string[] keys = Combo.Split('+');
             for (int i = 0; i < keys.Length; i++) {
                 if (i > 0) {                    // a small plus between the caps
-                    Size sz = UI.Measure("+", sepFont);
-                    int sw = sz.Width;
+                    int sw = UI.Measure("+", sepFont).Width;
                     UI.Text(g, "+", sepFont, new Rectangle(x + UI.D(4), 0, sw + UI.D(2), Height), th.Faint);
                     // The plus is drawn 4 after the previous cap, and x advances by its width plus
                     // 8, leaving about 4 on each side.

@@ -172,8 +172,7 @@ internal class Theme {
         t.Knob = Color.White;
         t.Danger = t.RedText;
         // Notification tints: accent, green, amber and red mixed over the page background.
-        float a = dark ? 0.2f : 0.09f;
-        t.InfoBg = UI.Mix(t.Bg, t.Accent, a);
+        t.InfoBg = UI.Mix(t.Bg, t.Accent, dark ? 0.2f : 0.09f);
         t.OkBg = UI.Mix(t.Bg, t.Green, dark ? 0.18f : 0.12f);
         t.WarnBg = UI.Mix(t.Bg, t.Amber, dark ? 0.18f : 0.13f);
         t.ErrBg = UI.Mix(t.Bg, t.Red, dark ? 0.18f : 0.09f);

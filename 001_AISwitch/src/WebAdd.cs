@@ -32,8 +32,6 @@ namespace AISwitch {
                             MessageBoxButtons.OK, MessageBoxIcon.Information);
             return null;
          }
-         EventHandler onShown = null, onCancel = null;
-         KeyEventHandler onKey = null;
          // The using block disposes the form once ShowDialog returns.
          using (Form f = new Form()) {
             f.AutoScaleMode = AutoScaleMode.None;
@@ -46,7 +44,7 @@ namespace AISwitch {
             f.StartPosition = owner != null ? FormStartPosition.CenterParent : FormStartPosition.CenterScreen;
             f.ClientSize = new Size(UI.D(460), UI.D(400));
             f.BackColor = t.Bg;
-            f.HandleCreated += onShown = (s, e) => UI.Caption(f.Handle, t);
+            f.HandleCreated += (s, e) => UI.Caption(f.Handle, t);
 
             // y is a running cursor: each header advances it 22 units and each popup 40. The first
             // positions are replaced by layout anyway.
@@ -160,10 +158,10 @@ namespace AISwitch {
                try { result = Engine.Web.AddEntry(url, ((Item)cbProf.SelectedItem).Key, null, link); f.DialogResult = DialogResult.OK; f.Close(); }
                catch (Exception ex) { MessageBox.Show(f, ex.Message, "AI Switch", MessageBoxButtons.OK, MessageBoxIcon.Warning); }
             };
-            cancel.Click += onCancel = (s, e) => { f.DialogResult = DialogResult.Cancel; f.Close(); };
+            cancel.Click += (s, e) => { f.DialogResult = DialogResult.Cancel; f.Close(); };
             // Lets Escape reach the form even while a child control has focus.
             f.KeyPreview = true;
-            f.KeyDown += onKey = (s, e) => { if (e.KeyCode == Keys.Escape) { f.DialogResult = DialogResult.Cancel; f.Close(); } };
+            f.KeyDown += (s, e) => { if (e.KeyCode == Keys.Escape) { f.DialogResult = DialogResult.Cancel; f.Close(); } };
             f.ShowDialog(owner);
             // Stays null when the dialog was cancelled or closed.
             return result;

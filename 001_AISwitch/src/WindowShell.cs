@@ -355,7 +355,7 @@ class WindowShell : Control, IStatusView
         }
         if (k == Keys.Tab && (m == Keys.Control || m == (Keys.Control | Keys.Shift)))
         { bool back = (keyData & Keys.Shift) != 0; Select((cur + (back ? pages.Length - 1 : 1)) % pages.Length, true); return true; }
-        if (keyData == Keys.F1) { Select(Array.IndexOf(pages, (PageView)about), true); about.RevealShortcuts(); return true; }
+        if (keyData == Keys.F1) { Select(Array.IndexOf(pages, about), true); about.RevealShortcuts(); return true; }
         // The app's switch combo is checked after the built-in shortcuts, so those take
         // precedence.
         if (app.IsNextCombo(keyData)) { app.SwitchNextClaude(); return true; }
