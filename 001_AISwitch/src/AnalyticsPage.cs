@@ -65,7 +65,7 @@ namespace AISwitch
             };
             capSubs = TextBlock.Header(t, L.T("Obunalar"));
             txtSubs = new TextBlock(t, "", UI.F(9.5f), true) { Boxed = true, Glyph = "\uE8C7" };
-            rowAddSub = new ActionRow(t, "\uE710", L.T("Obuna qo'shish"), L.F("Narx va keyingi to'lov sanasi: oylik jami hisoblanadi, {0} kun oldin eslatiladi", 3), L.T("Qo'shish"));
+            rowAddSub = new ActionRow(t, "\uE710", L.T("Obuna qo'shish"), L.F("Narx va keyingi to'lov sanasi: oylik jami hisoblanadi, {0} kun oldin eslatiladi", Subscriptions.RemindDays), L.T("Qo'shish"));
             rowAddSub.Btn.AccessibleName = L.T("Obuna qo'shish");
             foreach (Control c in new Control[] { chRange, capHeat, heat, capSubs, rowAddSub })
             {

@@ -1252,9 +1252,9 @@ namespace AISwitch
             int dy = y + UI.D(DetTop);
             foreach (Det d in rows)
             {
-                UI.Text(g, d.K, sm, new Rectangle(pad, dy, kw - UI.D(8), UI.D(18)), UI.Mix(fill, th.Muted, a), TextFormatFlags.Default);
-                UI.Text(g, d.V, sm, new Rectangle(pad + kw, dy, W - (2 * pad) - kw, UI.D(18)), UI.Mix(fill, d.C, a), TextFormatFlags.Default);
-                dy += UI.D(18);
+                UI.Text(g, d.K, sm, new Rectangle(pad, dy, kw - UI.D(8), UI.D(DetLine)), UI.Mix(fill, th.Muted, a), TextFormatFlags.Default);
+                UI.Text(g, d.V, sm, new Rectangle(pad + kw, dy, W - (2 * pad) - kw, UI.D(DetLine)), UI.Mix(fill, d.C, a), TextFormatFlags.Default);
+                dy += UI.D(DetLine);
             }
         }
 

@@ -106,7 +106,7 @@ namespace AISwitch {
         /// Left edge of the header text: padding 16 plus avatar 28 plus a 10-unit gap, 54 units
         /// before UI.D.
         /// </summary>
-        static int TextX { get { return UI.D(16f + 28f + 10f); } }
+        static int TextX { get { return UI.D(PadX + Av + 10f); } }
         /// <summary>
         /// Stats width leaves 16 units on the right, with a floor of 40 units.
         /// </summary>
@@ -338,9 +338,8 @@ namespace AISwitch {
                 th.AvatarColor(P), UI.Semi(initial.Length > 1 ? 8.5f : 10.5f));
 
             int textX = TextX;
-            int tt = UI.D(9 + 9);
             // Midline of the name row, 9 units below the top padding.
-            int ly = py + tt / 2;
+            int ly = py + UI.D(LineH) / 2;
             int rightW;
             {
                 if (hot >= 0) {

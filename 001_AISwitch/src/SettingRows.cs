@@ -237,14 +237,14 @@ namespace AISwitch {
         }
         public string Glyph {
             get { return glyph; }
-            // GlyphW (30) equals the 18 + 12 that TextX adds for a glyph, so the separator inset
-            // lines up with the text column.
+            // GlyphW is what TextX adds for a glyph, so the separator inset lines up with the
+            // text column.
             set { glyph = value; SepInset = value != null ? PadX + GlyphW : PadX; Invalidate(); }
         }
 
         static Font TitleFont { get { return UI.F(10f); } }
         static Font DescFont { get { return UI.F(9f); } }
-        int TextX { get { return UI.D(PadX) + (glyph != null ? UI.D(18 + 12) : 0); } }
+        int TextX { get { return UI.D(PadX) + (glyph != null ? UI.D(GlyphW) : 0); } }
         /// <summary>
         /// The text column loses the left inset, the right padding, the switch width and the gap
         /// before the switch, and is never narrower than UI.D(60).
@@ -338,7 +338,7 @@ namespace AISwitch {
             PaintGroup(g, th.Card);
             g.SmoothingMode = SmoothingMode.AntiAlias;
 
-            int pad = UI.D(16);                 // the content inset, as in every other row
+            int pad = UI.D(PadX);               // the content inset, as in every other row
             int capH = UI.D(22);
             int cy = (Height - capH) / 2;
 
@@ -411,7 +411,7 @@ namespace AISwitch {
 
         static Font TitleFont { get { return UI.F(10f); } }
         static Font DescFont { get { return UI.F(9f); } }
-        int TextX { get { return UI.D(PadX) + (Glyph != null ? UI.D(18 + 12) : 0); } }
+        int TextX { get { return UI.D(PadX) + (Glyph != null ? UI.D(GlyphW) : 0); } }
         /// <summary>
         /// Asked of the button on every call, so a caption changed by SetButton is picked up by the
         /// next layout and paint.

@@ -43,7 +43,7 @@ namespace AISwitch {
       /// The height depends only on the account: 8*2+28 = 44 units, or 64 with usage data for the
       /// extra line under the tile, passed through UI.D.
       /// </summary>
-      public static int HeightFor(Account a) { return UI.D(PadY * 2 + 28 + (a != null && a.Usage != null ? 20 : 0)); }
+      public static int HeightFor(Account a) { return UI.D(PadY * 2 + Bd + (a != null && a.Usage != null ? 20 : 0)); }
       /// <summary>
       /// The width is ignored because rows keep one height at any width.
       /// </summary>

@@ -256,8 +256,7 @@ namespace AISwitch
     internal class ChoiceRow : GroupRow, ISized
     {
         /// <summary>
-        /// PadX is the horizontal inset on both sides; Place and OnPaint use the literal UI.D(16),
-        /// which has the same value.
+        /// PadX is the horizontal inset on both sides.
         /// </summary>
         const int PadX = 16;
 
@@ -321,7 +320,7 @@ namespace AISwitch
             // Place can be reached from OnResize or SetTheme before the constructor has assigned
             // seg, so it does nothing until then.
             if (seg == null) return;
-            int padX = UI.D(16);
+            int padX = UI.D(PadX);
             if (stacked)
                 seg.SetBounds(padX, UI.D(38), Width - padX * 2, Segmented.H);
             else
@@ -349,7 +348,7 @@ namespace AISwitch
             {
             Graphics g = e.Graphics;
             PaintGroup(g, th.Card);
-            int padX = UI.D(16);
+            int padX = UI.D(PadX);
             var tr = (stacked)? new Rectangle(padX, UI.D(12), Width - padX * 2, UI.D(18))
                 : new Rectangle(padX, 0, Math.Max(0, seg.Left - padX - UI.D(12)), Height);
             UI.Text(g, Title, TitleFont, tr, th.Text, TextFormatFlags.Default);

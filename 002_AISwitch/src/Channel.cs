@@ -342,9 +342,9 @@ namespace AISwitch {
                 if (Sys.Packaged) return null;
                 var cur = Current;
                 if (cur == null || cur.LatestVersion == null) return null;
-                // Returns the advertised version only when it is newer than the fixed comparison
+                // Returns the advertised version only when it is newer than this program's
                 // version; an unparsable string gives null.
-                try { return new Version(cur.LatestVersion) > new Version("1.1.1") ? cur.LatestVersion : null; }
+                try { return new Version(cur.LatestVersion) > new Version(AppVersion.Number) ? cur.LatestVersion : null; }
                 catch (Exception) { return null; }
             }
         }

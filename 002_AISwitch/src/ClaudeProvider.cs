@@ -855,7 +855,7 @@ namespace AISwitch
                     Provider = PID, Name = n, Email = m.Str("email"), Active = active, Plan = m.Str("plan"),
                     LoginExp = active && res.By != "block" ? live.RefreshExp : Ts.From(m["loginExp"]),
                     Usage = CodexProvider.ToUsage(BestUsage(m.Str(Mark))),
-                    History = History.Read(PID, n, 31),
+                    History = History.Read(PID, n, History.KeepDays),
                     Slot = Contexts.SlotOf(PID, n)
                 });
             }

@@ -323,7 +323,7 @@ namespace AISwitch
             }
             catch (Exception e)
             {
-                throw SwitchFailed(target, e, wrote ? UndoFile(live.Path, text, live.Text) : 0, res.Name, live.Text != null);
+                throw SwitchFailed(target, e, wrote ? UndoFile(live.Path, text, live.Text) : UndoOk, res.Name, live.Text != null);
             }
 
             try
@@ -786,7 +786,7 @@ namespace AISwitch
                     Provider = PID, Name = n, Email = m.Str("email"), Active = active,
                     Plan = PlanName(active ? (live.Plan ?? m.Str("plan")) : m.Str("plan")),
                     Usage = ToUsage(BestUsage(m.Str("accountId") ?? "", active, st.SwitchedAt)),
-                    History = History.Read(PID, n, 31),
+                    History = History.Read(PID, n, History.KeepDays),
                     Slot = Contexts.SlotOf(PID, n)
                 });
             }

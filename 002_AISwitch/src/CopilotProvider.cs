@@ -44,7 +44,7 @@ namespace AISwitch
                     Provider = PID, Name = g.Login, Active = g.Active,
                     Plan = u == null ? null : CodexProvider.PlanName(u.Str("plan")),
                     Usage = CodexProvider.ToUsage(u),
-                    History = History.Read(PID, g.Login, 31)
+                    History = History.Read(PID, g.Login, History.KeepDays)
                 });
                 // The gh login is the identity, so it stands for the email too.
                 if (g.Active) st.Active = st.LiveEmail = g.Login;

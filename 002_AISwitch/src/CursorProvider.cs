@@ -98,7 +98,7 @@ namespace AISwitch
                 Provider = PID, Name = l.Name, Email = l.Email, Active = true, ReadOnly = true,
                 Plan = CodexProvider.PlanName(l.Plan), LoginExp = l.Exp,
                 Usage = CodexProvider.ToUsage(Json.TryParseObj(Store.ReadText(CopilotProvider.ApiPath(PID, l.Name)))),
-                History = History.Read(PID, l.Name, 31)
+                History = History.Read(PID, l.Name, History.KeepDays)
             });
             return st;
         }

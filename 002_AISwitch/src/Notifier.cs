@@ -147,7 +147,7 @@ namespace AISwitch
                     var next = Subscriptions.Next(s, now); if (next == null) continue;
                     // Days are counted from midnight today rather than from the current time.
                     var left = next.Value - now.Date;
-                    if (left.TotalDays > 3) continue;
+                    if (left.TotalDays > Subscriptions.RemindDays) continue;
                     // The renewal date in the key makes each renewal cycle fire once.
                     string key = "renew|" + s.Id + "|" + next.Value.ToString("yyyyMMdd");
                     if (fired.Has(key)) continue;

@@ -340,7 +340,7 @@ internal static class Updater
 		if(o != null) return L.F("Yangi versiya chiqqan: {0}", o.Version);
 		var nv = Channel.NewVersion;
 		if(nv != null) return L.F("Yangi versiya chiqqan: {0}", nv) + " " + L.T("(kanalda yuklash fayli ko'rsatilmagan - saytdan yuklab oling)");
-		return L.F("Eng yangi versiya o'rnatilgan: {0}", "1.1.1");
+		return L.F("Eng yangi versiya o'rnatilgan: {0}", AppVersion.Number);
 	}
 }
 // ==================== imzo.cs ====================

@@ -600,9 +600,9 @@ namespace AISwitch
             foreach (Doctor.Item it in Doctor.Check())
             {
                 ConsoleColor? c = null;
-                if (it.Level == 0) c = ConsoleColor.Green;
-                else if (it.Level == 2) { c = ConsoleColor.Yellow; warn++; }
-                else if (it.Level == 3) { c = ConsoleColor.Red; err++; }
+                if (it.Level == Doctor.Ok) c = ConsoleColor.Green;
+                else if (it.Level == Doctor.Warn) { c = ConsoleColor.Yellow; warn++; }
+                else if (it.Level == Doctor.Bad) { c = ConsoleColor.Red; err++; }
                 Say(Doctor.Mark(it.Level) + " " + it.Text, c);
                 if (it.Fix != null) Say("      -> " + it.Fix, ConsoleColor.DarkGray);
             }
