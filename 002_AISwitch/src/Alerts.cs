@@ -12,7 +12,7 @@ using System.Threading;
 
 namespace AISwitch
 {
-    // 16.5-BOSQICH. Limit urilganda guruh kanaliga xabar: Slack, Discord yoki ntfy.
+    // Limit urilganda guruh kanaliga xabar: Slack, Discord yoki ntfy.
     // Yuborish fonda (wait = true bo'lsa - shu oqimda).
     internal static class Alerts
     {

@@ -9,7 +9,7 @@ using System.IO;
 
 namespace AISwitch
 {
-    // 16.3-BOSQICH. Akkaunt so'rovi xato bersa - keyingi urinishgacha kutish:
+    // Akkaunt so'rovi xato bersa - keyingi urinishgacha kutish:
     //   429 -> 5 daq boshlang'ich, har keyingi 2 baravar, yuqori chegarasi 6 soat
     //   4xx -> 30 daq, 24 soat; 5xx/tarmoq -> 2 daq, 1 soat
     internal static class Backoff
