@@ -108,7 +108,7 @@ namespace AISwitch {
       /// </summary>
       public static Color ServiceColor(Account a) {
          WebService s = a == null ? null : WebProvider.Service(a.Service);
-         return s != null ? Color.FromArgb((s.Color >> 16) & 0xFF, (s.Color >> 8) & 0xFF, s.Color & 0xFF)
+         return s != null ? UI.Rgb(s.Color)
                           : Color.FromArgb(142, 142, 147);
       }
 
